@@ -1,0 +1,7 @@
+namespace MELBEREN.Excel.Tool
+{
+	internal class AddInInfo
+	{
+		public string Manifest{get;set;}
+	}
+}
