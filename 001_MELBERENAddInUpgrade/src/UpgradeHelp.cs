@@ -363,7 +363,7 @@ namespace MELBEREN.AddIn.Upgrade
         {
             try
             {
-                DirectoryInfo SourceFilePath = new DirectoryInfo(UpgradeTempPath + @"\OutPuts");
+                DirectoryInfo SourceFilePath = new DirectoryInfo(UpgradeTempPath + @"\Outputs");
                 DirectoryInfo AddInDeFilePath = new DirectoryInfo(AddInPath);
 
                 FileInfo[] fileInfos = SourceFilePath.GetFiles();

@@ -33,7 +33,16 @@ namespace MELBEREN.Excel.Tool
 			}
 		}
 		#region 检查VSTO安装
-		public static string VSTOInstallerPath=@"C:\Program Files\Common Files\Microsoft Shared\VSTO\10.0\VSTOInstaller.exe";
+		public static string VSTOInstallerPath
+		{
+			get
+			{
+				string path=ConfigurationSettings.AppSettings["VSTOInstallerPath"];
+				if(string.IsNullOrWhiteSpace(path))
+					path=@"C:\Program Files\Common Files\Microsoft Shared\VSTO\10.0\VSTOInstaller.exe";
+				return path.Trim();
+			}
+		}
 
 		public static void CheckVSTOFrameworkVersion()
 		{
@@ -214,7 +223,7 @@ namespace MELBEREN.Excel.Tool
 		{
 			AddInInfo info=null;
 			RegistryKey lk = Microsoft.Win32.Registry.CurrentUser;
-			RegistryKey addin = lk.OpenSubKey(@"Software\Microsoft\Office\Excel\Addins\KI.Excel.AddIn");
+			RegistryKey addin = lk.OpenSubKey(@"Software\Microsoft\Office\Excel\Addins\" + Gloabal.AddIn);
 			if(addin!=null){
 				info=new AddInInfo();
 				info.Manifest= addin.GetValue("Manifest").ToString();

@@ -413,9 +413,9 @@ namespace MELBEREN.Excel.Tool
                 if (!instDir.EndsWith(@"\"))
                     instDir = instDir + @"\";
                 addinPath = instDir + "MELBEREN.Excel.AddIn.dll";
+                DirectoryInfo binz = new DirectoryInfo(instDir + "binz");
                 instDir = instDir + finfo.Name;
                 localDir = instDir;
-                DirectoryInfo binz = new DirectoryInfo(instDir + "binz");
                 if (!binz.Exists)
                 {
                     return true;

@@ -16,7 +16,7 @@ namespace MELBEREN.Excel.Tool
             Gloabal.AddIn = "MELBEREN.Excel.AddIn";
             // With no arguments, running from the installed add-in folder launches the application
             // directly; elsewhere the advanced settings window opens.
-            if (args.Length == 0 && Common.RunningDirectory.IndexOf("ProgramFiles\\MELBEREN.Excel.AddIn") > -1)
+            if (args.Length == 0 && Common.RunningDirectory.IndexOf("ProgramFiles\\KI.Excel.AddIn") > -1)
             {
                 
                 InitKIPackageWizard.RunKIExcel();
