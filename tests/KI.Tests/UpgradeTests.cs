@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
+using System.Windows.Forms;
 using MELBEREN.AddIn.Package;
 using MELBEREN.AddIn.Upgrade;
 using Xunit;
@@ -65,12 +66,15 @@ namespace KI.Tests
             Environment.SetEnvironmentVariable("KI_AddIn_Upgrade_WebUrl", fixture.Url);
         }
 
+        // As in the add-in, the download's events come back in order on the calling UI thread.
         private static void RunUpgrade()
         {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             UpgradeHelp.Upgrade();
-            for (int i = 0; i < 200 && UpgradeHelp.ProgressPercentage < 100; i++)
+            for (int i = 0; i < 500 && UpgradeHelp.ProgressPercentage < 100; i++)
             {
-                Thread.Sleep(50);
+                Application.DoEvents();
+                Thread.Sleep(20);
             }
             Assert.Equal(100, UpgradeHelp.ProgressPercentage);
         }
