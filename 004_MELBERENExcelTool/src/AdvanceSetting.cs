@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 
 namespace MELBEREN.Excel.Tool
@@ -16,10 +17,19 @@ namespace MELBEREN.Excel.Tool
             {
                 started = true;
                 base.SetVisibleCore(false);
-                InitKIPackageWizard.OneClickInstall(this);
+                // The install waits for the message loop, and the form gets its handle, so that
+                // the install's Application.Exit ends the loop.
+                CreateHandle();
+                Application.Idle += RunOneClickInstall;
                 return;
             }
             base.SetVisibleCore(value);
+        }
+
+        private void RunOneClickInstall(object sender, EventArgs e)
+        {
+            Application.Idle -= RunOneClickInstall;
+            InitKIPackageWizard.OneClickInstall(this);
         }
     }
 }

@@ -16,7 +16,12 @@ namespace Excel
     {
         static void Main(string[] args)
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
+            // Started by the Windows path the tool reads from App Paths, mono puts the current
+            // folder in front of it ("/cwd/\x\Office15\Excel.exe"): keep the Windows path only.
+            string location = typeof(Program).Assembly.Location;
+            if (location.IndexOf('\\') > -1)
+                location = location.Substring(location.IndexOf('\\')).Replace('\\', '/');
+            string folder = Path.GetDirectoryName(location);
             if (args.Length > 0 && args[0].Equals("/regserver", StringComparison.OrdinalIgnoreCase))
             {
                 string path = folder.Replace('/', '\\') + "\\";
