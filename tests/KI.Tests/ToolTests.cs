@@ -147,6 +147,20 @@ namespace KI.Tests
             Assert.True(false, log + " did not get " + text);
         }
 
+        // The add-in registered from the download folder, loaded and trusted, as the settings window sees it.
+        private static FrmSetting ShowSettingsOfTheRegisteredPackage()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(AddInKey))
+            {
+                key.SetValue("Manifest", "file:///" + Path.Combine(Package, "MELBEREN.Excel.AddIn.vsto") + "|vstolocal");
+                key.SetValue("LoadBehavior", 3);
+            }
+            Registry.CurrentUser.CreateSubKey(SecurityKey).SetValue("DisableAllAddins", 0);
+            FrmSetting form = new FrmSetting();
+            form.Show();
+            return form;
+        }
+
         private static int Lines(string log)
         {
             return File.Exists(log) ? File.ReadAllLines(log).Length : 0;
@@ -190,17 +204,9 @@ namespace KI.Tests
         [Fact]
         public void SettingsWindow_SavesTheFlags_AndAsksToSaveChangedFlagsOnClose()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(AddInKey))
-            {
-                key.SetValue("Manifest", "file:///" + Path.Combine(Package, "MELBEREN.Excel.AddIn.vsto") + "|vstolocal");
-                key.SetValue("LoadBehavior", 3);
-            }
-            Registry.CurrentUser.CreateSubKey(SecurityKey).SetValue("DisableAllAddins", 0);
-
             List<string> shown = ToolRun.Run(() =>
             {
-                FrmSetting form = new FrmSetting();
-                form.Show();
+                FrmSetting form = ShowSettingsOfTheRegisteredPackage();
                 ((CheckBox)form.Controls.Find("ckBoxAllowLoaded", true)[0]).Checked = false;
                 ((Button)form.Controls.Find("btnSetting", true)[0]).PerformClick();
                 Assert.Equal(2, Registry.CurrentUser.OpenSubKey(AddInKey).GetValue("LoadBehavior"));
@@ -287,17 +293,9 @@ namespace KI.Tests
             Directory.CreateDirectory(server);
             File.WriteAllText(Path.Combine(server, "validation.xml"),
                 "<files><file>MELBEREN.Excel.AddIn.dll&gt;</file><file>Missing.dll&gt;</file></files>");
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(AddInKey))
-            {
-                key.SetValue("Manifest", "file:///" + Path.Combine(Package, "MELBEREN.Excel.AddIn.vsto") + "|vstolocal");
-                key.SetValue("LoadBehavior", 3);
-            }
-            Registry.CurrentUser.CreateSubKey(SecurityKey).SetValue("DisableAllAddins", 0);
-
             List<string> shown = ToolRun.Run(() =>
             {
-                FrmSetting form = new FrmSetting();
-                form.Show();
+                FrmSetting form = ShowSettingsOfTheRegisteredPackage();
                 form.Controls.Find("txtSvrUrl", true)[0].Text = server;
                 CheckBox load = (CheckBox)form.Controls.Find("ckBoxAllowLoaded", true)[0];
                 load.Checked = false;
