@@ -23,6 +23,7 @@ namespace MELBEREN.Excel.Tool
 				form.Show();
 				MessageBox.Show(ex.Message+" ,请安装vstor_redist");
 				Common.Invoke("iexplore.exe",Common.KIWebUri,()=>{Application.Exit();},false);
+				return;
 			}
 			SetupPackage.UnInstallAddin();
 

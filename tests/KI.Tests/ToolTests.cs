@@ -268,15 +268,24 @@ namespace KI.Tests
         }
 
         [Fact]
-        public void WithoutTheVSTOInstaller_RunExcelSendsToTheDownloadPage()
+        public void WithoutTheVSTOInstaller_InstallStopsAndBothJobsSendToTheDownloadPage()
         {
+            const string missing = "VSTO 未安装 ：VSTOInstaller.exe ,请安装vstor_redist";
             int browserLines = Lines(BrowserLog);
             Environment.CurrentDirectory = Path.GetTempPath();
             try
             {
-                List<string> shown = ToolRun.Run(InitKIPackageWizard.RunKIExcel);
+                List<string> shown = ToolRun.Run(() => Application.Run(new AdvanceSetting()));
 
-                Assert.Equal("VSTO 未安装 ：VSTOInstaller.exe ,请安装vstor_redist", shown[0]);
+                Assert.Equal(new[] { missing }, shown);
+                AssertLogGets(BrowserLog, "open " + Common.KIWebUri, browserLines);
+                Assert.False(Directory.Exists(Common.InstallTargetDirectory));
+                Assert.Null(Registry.CurrentUser.OpenSubKey(AddInKey));
+
+                browserLines = Lines(BrowserLog);
+                shown = ToolRun.Run(InitKIPackageWizard.RunKIExcel);
+
+                Assert.Equal(missing, shown[0]);
                 AssertLogGets(BrowserLog, "open " + Common.KIWebUri, browserLines);
             }
             finally
