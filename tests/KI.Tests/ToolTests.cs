@@ -187,7 +187,7 @@ namespace KI.Tests
             Assert.True(File.Exists(Common.InstallTargetToolDirectory));
             Assert.Equal(0, Registry.CurrentUser.OpenSubKey(SecurityKey).GetValue("DisableAllAddins"));
             AssertShortcuts();
-            AssertLogGets(ExcelLog, manifest, excelLines);
+            AssertLogGets(ExcelLog, " started", excelLines);
         }
 
         [Fact]
