@@ -136,7 +136,7 @@ namespace MELBEREN.AddIn.Upgrade
                                     try
                                     {
                                         IFormatter formatter
-                                          = new BinaryFormatter();
+                                          = new BinaryFormatter() { Binder = new ZipPackageBinder() };
                                         MemoryStream ms = new MemoryStream(buffer);
                                         var package = formatter
                                             .Deserialize(ms)
@@ -153,7 +153,7 @@ namespace MELBEREN.AddIn.Upgrade
                                     catch (Exception ex)
                                     {
                                         log.WriteEntry("Exception " + ex.Message + ex.StackTrace);
-
+                                        throw;
                                     }
                                     log.WriteEntry("MELBEREN Addin upgrade version "
                                          + MELBEREN.AddIn.Helper.Const.CurrentVersion);
@@ -228,7 +228,7 @@ namespace MELBEREN.AddIn.Upgrade
 
                     config.UpgradeSucess = true;
                     formatter.Serialize(ms, config);
-                    File.WriteAllBytes(DAT_Path, ms.GetBuffer());
+                    File.WriteAllBytes(DAT_Path, ms.ToArray());
                 }
 
 
@@ -302,7 +302,7 @@ namespace MELBEREN.AddIn.Upgrade
                     {
                         IFormatter formatter = new BinaryFormatter();
                         formatter.Serialize(ms, package.Config);
-                        A_buffer = ms.GetBuffer();
+                        A_buffer = ms.ToArray();
                     }
             //文件写入
             File.WriteAllBytes(UpgradeTempPath + @"\MELBEREN" + package.Config.Version + ".zip", package.ZipBuffer);
@@ -325,28 +325,38 @@ namespace MELBEREN.AddIn.Upgrade
                     di_OutPut.Create();
                 }
 
-                ZipInputStream s
+                using (ZipInputStream s
                     = new ZipInputStream(
                         File.Open(UpgradeTempPath + @"\" + KIV,
-                        FileMode.Open));
-                ZipEntry entry = null;
-                while ((entry = s.GetNextEntry()) != null)
+                        FileMode.Open)))
                 {
-                    if (entry.IsFile)
+                    ZipEntry entry = null;
+                    while ((entry = s.GetNextEntry()) != null)
                     {
-                        FileInfo file
-                            = new FileInfo(string.Format(
-                            UpgradeTempPath + @"\Outputs\{0}", entry.Name));
-                        if (!file.Directory.Exists)
+                        if (entry.IsFile)
                         {
-                            file.Directory.Create();
+                            FileInfo file
+                                = new FileInfo(string.Format(
+                                UpgradeTempPath + @"\Outputs\{0}", entry.Name));
+                            if (!file.FullName.StartsWith(di_OutPut.FullName + Path.DirectorySeparatorChar))
+                            {
+                                throw new Exception("升级包文件不在Outputs目录内:" + entry.Name);
+                            }
+                            if (!file.Directory.Exists)
+                            {
+                                file.Directory.Create();
+                            }
+                            using (FileStream w = file.Create())
+                            {
+                                byte[] buffer = new byte[s.Length];
+                                //从s读到entry的缓冲区buffer里，直到读完
+                                int count;
+                                while ((count = s.Read(buffer, 0, buffer.Length)) > 0)
+                                {
+                                    w.Write(buffer, 0, count);
+                                }
+                            }
                         }
-                        FileStream w = file.Create();
-                        byte[] buffer = new byte[s.Length];
-                        //从s的位置0开始，读到entry的缓冲区buffer里
-                        s.Read(buffer, 0, buffer.Length);
-                        w.Write(buffer, 0, buffer.Length);
-                        w.Close();
                     }
                 }
 
@@ -355,6 +365,7 @@ namespace MELBEREN.AddIn.Upgrade
             {
 
                 log.WriteEntry(ex.Message, EventLogEntryType.Error);
+                throw;
             }
         }
         #endregion
@@ -369,7 +380,7 @@ namespace MELBEREN.AddIn.Upgrade
                 FileInfo[] fileInfos = SourceFilePath.GetFiles();
                 if (fileInfos != null && fileInfos.Length > 0)
                 {
-                    this.CompleteUpgrade(true);
+                    bool ok = true;
                     foreach (FileInfo file in fileInfos)
                     {
                         try
@@ -388,13 +399,14 @@ namespace MELBEREN.AddIn.Upgrade
                         }
                         catch (Exception ex)
                         {   //更新失败
-                            CompleteUpgrade(false);
+                            ok = false;
                             log.WriteEntry(ex.Message);
                         }
 
 
 
                     }
+                    this.CompleteUpgrade(ok);
                 }
             }
             catch (Exception ex)
@@ -418,5 +430,21 @@ namespace MELBEREN.AddIn.Upgrade
 
 
         #endregion
+
+        // 只允许升级包的类型
+        private class ZipPackageBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in new Type[] { typeof(ZipPackage), typeof(UpgradeConfig), typeof(List<string>) })
+                {
+                    if (type.FullName == typeName)
+                    {
+                        return type;
+                    }
+                }
+                throw new SerializationException("升级包含有不允许的类型:" + typeName);
+            }
+        }
     }
 }

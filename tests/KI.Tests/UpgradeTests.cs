@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using MELBEREN.AddIn.Package;
@@ -25,11 +26,7 @@ namespace KI.Tests
             File.WriteAllText(Path.Combine(served, "MELBEREN.Excel.AddIn.dll"), "1.1");
             File.WriteAllText(Path.Combine(served, "MELBEREN.Excel.AddIn.vsto"), "manifest 1.1");
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
+            int port = FreePort();
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpgradeService.exe");
             service = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + served + "\" 1.1")
             {
@@ -44,6 +41,15 @@ namespace KI.Tests
         {
             service.Kill();
         }
+
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
     }
 
     // UpgradeHelp keeps the binz folder of the first add-in folder it sees, so all tests share one.
@@ -52,6 +58,7 @@ namespace KI.Tests
         private static readonly string AddIn = Path.Combine(Path.GetTempPath(), "ki-tests-addin");
         private static readonly string Dll = Path.Combine(AddIn, "MELBEREN.Excel.AddIn.dll");
         private static readonly string ConfigDat = Path.Combine(AddIn, "binz", "Config.dat");
+        private const string Failed = "下载或更新程序集出错,请修复KI程序并重新运行Excel程序";
         private readonly UpgradeServiceFixture fixture;
 
         public UpgradeTests(UpgradeServiceFixture fixture)
@@ -67,16 +74,23 @@ namespace KI.Tests
         }
 
         // As in the add-in, the download's events come back in order on the calling UI thread.
-        private static void RunUpgrade()
+        private static void RunUpgrade(bool fails = false)
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             UpgradeHelp.Upgrade();
-            for (int i = 0; i < 500 && UpgradeHelp.ProgressPercentage < 100; i++)
+            for (int i = 0; i < 500 && UpgradeHelp.ProgressPercentage < 100 && UpgradeHelp.ProgressText != Failed; i++)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
-            Assert.Equal(100, UpgradeHelp.ProgressPercentage);
+            if (fails)
+            {
+                Assert.Equal(Failed, UpgradeHelp.ProgressText);
+            }
+            else
+            {
+                Assert.Equal(100, UpgradeHelp.ProgressPercentage);
+            }
         }
 
         private static UpgradeConfig ReadConfig()
@@ -84,6 +98,16 @@ namespace KI.Tests
             using (FileStream fs = File.OpenRead(ConfigDat))
             {
                 return (UpgradeConfig)new BinaryFormatter().Deserialize(fs);
+            }
+        }
+
+        private static void MarkUpgradeFailed()
+        {
+            UpgradeConfig config = ReadConfig();
+            config.UpgradeSucess = false;
+            using (FileStream fs = File.Create(ConfigDat))
+            {
+                new BinaryFormatter().Serialize(fs, config);
             }
         }
 
@@ -110,15 +134,40 @@ namespace KI.Tests
             RunUpgrade();
             Assert.Equal("local", File.ReadAllText(Dll));
 
-            UpgradeConfig config = ReadConfig();
-            config.UpgradeSucess = false;
-            using (FileStream fs = File.Create(ConfigDat))
-            {
-                new BinaryFormatter().Serialize(fs, config);
-            }
+            MarkUpgradeFailed();
             RunUpgrade();
             Assert.Equal("1.1", File.ReadAllText(Dll));
             Assert.True(ReadConfig().UpgradeSucess);
+        }
+
+        [Fact]
+        public void UpgradeThatCannotBeReadOrUnzippedEndsInTheErrorText()
+        {
+            // A web page, not the upgrade service, answers: no package can be read from it.
+            string url = "http://127.0.0.1:" + UpgradeServiceFixture.FreePort() + "/";
+            HttpListener page = new HttpListener();
+            page.Prefixes.Add(url);
+            page.Start();
+            page.BeginGetContext(result =>
+            {
+                HttpListenerResponse response = page.EndGetContext(result).Response;
+                byte[] html = Encoding.UTF8.GetBytes("<html><body>KI</body></html>");
+                response.OutputStream.Write(html, 0, html.Length);
+                response.Close();
+            }, null);
+            Environment.SetEnvironmentVariable("KI_AddIn_Upgrade_WebUrl", url);
+            RunUpgrade(true);
+            page.Stop();
+
+            // The failed upgrade is to be reapplied, but its saved zip is gone: the last outputs are not copied.
+            Environment.SetEnvironmentVariable("KI_AddIn_Upgrade_WebUrl", fixture.Url);
+            RunUpgrade();
+            File.WriteAllText(Dll, "local");
+            MarkUpgradeFailed();
+            File.Delete(Path.Combine(AddIn, "binz", "MELBEREN1.1.zip"));
+            RunUpgrade(true);
+            Assert.Equal("local", File.ReadAllText(Dll));
+            Assert.False(ReadConfig().UpgradeSucess);
         }
 
         [Fact]
@@ -128,7 +177,7 @@ namespace KI.Tests
 
             UpgradeHelp.Upgrade();
 
-            Assert.Equal("下载或更新程序集出错,请修复KI程序并重新运行Excel程序", UpgradeHelp.ProgressText);
+            Assert.Equal(Failed, UpgradeHelp.ProgressText);
             string log = AppDomain.CurrentDomain.BaseDirectory + @"\add." + DateTime.Now.ToString("yyyy-MM-dd") + ".log";
             Assert.Contains("获取KI环境变量出错", File.ReadAllText(log));
             Assert.False(File.Exists(Dll));
