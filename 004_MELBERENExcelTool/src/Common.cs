@@ -117,10 +117,9 @@ namespace MELBEREN.Excel.Tool
 		public static void Invoke(string ExecPath,string arguments,Action InvokeCompleted,bool WaitForExit=true)
 		{
 				ProcessStartInfo psi = new ProcessStartInfo(ExecPath, arguments );  
-				Process p=Process.Start(psi);
-				 
-				if(WaitForExit)
-					p.WaitForExit();
+				using(Process p=Process.Start(psi))
+					if(WaitForExit)
+						p.WaitForExit();
 				if (InvokeCompleted != null)
 				{
 					InvokeCompleted();
@@ -128,7 +127,7 @@ namespace MELBEREN.Excel.Tool
 		}
 		public static bool CheckProcessRunning(string name = "Excel")
 		{
-			var list = Process.GetProcessesByName("Excel");
+			var list = Process.GetProcessesByName(name);
 			bool yes = false; ;
 			if (list.Length > 0)
 				yes = true;
@@ -181,7 +180,7 @@ namespace MELBEREN.Excel.Tool
 					ex.SurportKI = SurportKIType.Bad;//非常差劲
 					break;
 				default:
-					break;
+					return list;
 			}
 			ex.ExcelPath = path + "Excel.exe";
 			if (decimal.Parse(ex.Version) < 12.0m)

@@ -223,7 +223,8 @@ namespace MELBEREN.Excel.Tool
                 // Registry success and address success are reported separately.
                 if (Uri.TryCreate(str, UriKind.Absolute, out uri))
                 {
-                    Environment.SetEnvironmentVariable("KI_AddIn_PathUri", txtSvrUrl.Text, EnvironmentVariableTarget.User);
+                    Environment.SetEnvironmentVariable("KI_AddIn_PathUri", str, EnvironmentVariableTarget.User);
+                    Svrurl = str;
                     sbuilder.AppendLine("服务地址设置成功.");
                     sbuilder.AppendLine(Environment.NewLine);
                     sbuilder.AppendLine("请打开Excel验证");
@@ -433,9 +434,10 @@ namespace MELBEREN.Excel.Tool
                         xdoc.Load(reader);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    ;
+                    InstallStatusError.AppendLine(Environment.NewLine);
+                    InstallStatusError.AppendLine(ex.Message);
                 }
 
                 if (File.Exists(addinPath))

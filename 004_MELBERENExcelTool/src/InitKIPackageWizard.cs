@@ -111,6 +111,7 @@ namespace MELBEREN.Excel.Tool
                     MessageBox.Show(ex.Message + " ,请安装vstor_redist");
                     MyEventLog.WriteEntry(ex.Message + " ,请安装vstor_redist", System.Diagnostics.EventLogEntryType.Information);
                     Common.Invoke("iexplore.exe", Common.KIWebUri, () => { Application.Exit(); }, false);
+                    return;
                 }
 				AddInInfo addin = Common.GetKIExcelAddinInfo();
 				if (addin == null)

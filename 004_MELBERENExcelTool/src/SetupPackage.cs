@@ -125,6 +125,7 @@ namespace MELBEREN.Excel.Tool
                 {
                     currentAddinReg.SetValue("LoadBehavior", 3);
                     msg.AppendLine("LoadBehavior：" + 3);
+                    currentAddinReg.Close();
                 }
 
                 // The security key sits under the newest Excel version number, so only that
@@ -136,6 +137,7 @@ namespace MELBEREN.Excel.Tool
                 {
                     disableAllAddinsSub.SetValue("DisableAllAddins", 0);
                     msg.AppendLine("DisableAllAddins：" + 0);
+                    disableAllAddinsSub.Close();
 
                 }
                 MyEventLog.WriteEntry(msg.ToString(), EventLogEntryType.Information);

@@ -285,12 +285,34 @@ namespace KI.Tests
                 browserLines = Lines(BrowserLog);
                 shown = ToolRun.Run(InitKIPackageWizard.RunKIExcel);
 
-                Assert.Equal(missing, shown[0]);
+                Assert.Equal(new[] { missing }, shown);
                 AssertLogGets(BrowserLog, "open " + Common.KIWebUri, browserLines);
             }
             finally
             {
                 Environment.CurrentDirectory = Bin;
+            }
+        }
+
+        [Fact]
+        public void ExcelInAnUnlistedOfficeFolder_LeavesTheToolUsable()
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Excel.exe", true))
+            {
+                object excel = key.GetValue("Path");
+                key.SetValue("Path", @"C:\Program Files\Microsoft Office\Office99\");
+                key.Flush();
+                // The jobs' first use of Common, in a fresh domain, where ToolTests' static constructor does not run.
+                AppDomain domain = AppDomain.CreateDomain("unlisted Excel", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    domain.DoCallBack(() => Assert.False(Common.CheckProcessRunning("Excel")));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                    key.SetValue("Path", excel);
+                }
             }
         }
 
