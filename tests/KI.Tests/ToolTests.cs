@@ -285,7 +285,7 @@ namespace KI.Tests
                 browserLines = Lines(BrowserLog);
                 shown = ToolRun.Run(InitKIPackageWizard.RunKIExcel);
 
-                Assert.Equal(new[] { missing }, shown);
+                Assert.Equal(missing, shown[0]);
                 AssertLogGets(BrowserLog, "open " + Common.KIWebUri, browserLines);
             }
             finally

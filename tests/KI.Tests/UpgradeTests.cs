@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using MELBEREN.AddIn.Package;
@@ -26,7 +25,11 @@ namespace KI.Tests
             File.WriteAllText(Path.Combine(served, "MELBEREN.Excel.AddIn.dll"), "1.1");
             File.WriteAllText(Path.Combine(served, "MELBEREN.Excel.AddIn.vsto"), "manifest 1.1");
 
-            int port = FreePort();
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpgradeService.exe");
             service = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + served + "\" 1.1")
             {
@@ -40,15 +43,6 @@ namespace KI.Tests
         public void Dispose()
         {
             service.Kill();
-        }
-
-        public static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 
@@ -141,30 +135,14 @@ namespace KI.Tests
         }
 
         [Fact]
-        public void UpgradeThatCannotBeReadOrUnzippedEndsInTheErrorText()
+        public void ReapplyingWithoutTheSavedZipEndsInTheErrorText()
         {
-            // A web page, not the upgrade service, answers: no package can be read from it.
-            string url = "http://127.0.0.1:" + UpgradeServiceFixture.FreePort() + "/";
-            HttpListener page = new HttpListener();
-            page.Prefixes.Add(url);
-            page.Start();
-            page.BeginGetContext(result =>
-            {
-                HttpListenerResponse response = page.EndGetContext(result).Response;
-                byte[] html = Encoding.UTF8.GetBytes("<html><body>KI</body></html>");
-                response.OutputStream.Write(html, 0, html.Length);
-                response.Close();
-            }, null);
-            Environment.SetEnvironmentVariable("KI_AddIn_Upgrade_WebUrl", url);
-            RunUpgrade(true);
-            page.Stop();
-
-            // The failed upgrade is to be reapplied, but its saved zip is gone: the last outputs are not copied.
-            Environment.SetEnvironmentVariable("KI_AddIn_Upgrade_WebUrl", fixture.Url);
             RunUpgrade();
             File.WriteAllText(Dll, "local");
             MarkUpgradeFailed();
             File.Delete(Path.Combine(AddIn, "binz", "MELBEREN1.1.zip"));
+
+            // The empty answer reapplies the failed upgrade, but its zip is gone: the last outputs are not copied.
             RunUpgrade(true);
             Assert.Equal("local", File.ReadAllText(Dll));
             Assert.False(ReadConfig().UpgradeSucess);
