@@ -142,6 +142,7 @@ namespace MELBEREN.Excel.Tool
 			if (hkml == null)
 				return list;
 			string path = hkml.GetValue("Path").ToString();
+			hkml.Close();
 			string pat2 = path.Substring(0, path.Length - 1);
 			string pat3 = pat2.Substring(pat2.LastIndexOf("\\") + 1);
 			if (!string.IsNullOrEmpty(pat3))
@@ -230,6 +231,7 @@ namespace MELBEREN.Excel.Tool
 				if(info.Manifest.IndexOf("|")>-1){
 					info.Manifest=info.Manifest.Substring(0,info.Manifest.IndexOf("|"));
 				}
+				addin.Close();
 			}
 			return info;
 		}
