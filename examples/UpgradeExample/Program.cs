@@ -1,5 +1,6 @@
-// Example of the three libraries: upgrades an add-in folder from the upgrade service (001 with
-// 003), then round-trips a data contract and prints a LookupSet's groups (002).
+// Example of the three libraries: upgrades an add-in folder from the upgrade service
+// (MELBEREN.AddIn.Upgrade with MELBEREN.AddIn.Package), then round-trips a data contract and prints
+// a LookupSet's groups (MELBEREN.AddIn.Model).
 // Usage: mono UpgradeExample.exe <add-in folder> <upgrade service url>
 using System;
 using System.IO;
