@@ -122,7 +122,7 @@ namespace MELBEREN.AddIn.Upgrade
                                 //更新版本
                                 MELBEREN.AddIn.Helper.Const.CurrentVersion = GetCurrentVersion();
                                 ProgressText = "下载完成,正在初始化... ";
-                                if (buffer == null || buffer.Length == 0 || buffer.Length < 20)
+                                if (buffer == null || buffer.Length < 20)
                                 {
                                     log.WriteEntry("  down buffer :" + buffer.Length + " size");
                                     if (!CheckUpgrade())
@@ -251,7 +251,6 @@ namespace MELBEREN.AddIn.Upgrade
                 DirectoryInfo di = new DirectoryInfo(AddInPath);
                 if (di.Exists)
                 {
-                    AddInPath.EndsWith(@"\");
                     string binz = "";
                     if (AddInPath.EndsWith(@"\"))
                     {
@@ -297,16 +296,16 @@ namespace MELBEREN.AddIn.Upgrade
         
       private void UpradeLocal(ZipPackage package)
         {
-            byte[] A_buffer=null;
+            byte[] configBuffer=null;
              using (MemoryStream ms = new MemoryStream())
                     {
                         IFormatter formatter = new BinaryFormatter();
                         formatter.Serialize(ms, package.Config);
-                        A_buffer = ms.ToArray();
+                        configBuffer = ms.ToArray();
                     }
             //文件写入
             File.WriteAllBytes(UpgradeTempPath + @"\MELBEREN" + package.Config.Version + ".zip", package.ZipBuffer);
-            File.WriteAllBytes(UpgradeTempPath + @"\Config.dat", A_buffer);
+            File.WriteAllBytes(UpgradeTempPath + @"\Config.dat", configBuffer);
 
             UnZip();
             CopyFile();
