@@ -28,7 +28,7 @@ namespace MELBEREN.Excel.Tool
 			{
 				string uri=ConfigurationSettings.AppSettings["KIWebUri"];
 				if(string.IsNullOrWhiteSpace(uri))
-					uri="http://portal.example/KI/".Trim();
+					uri="http://portal.example/KI/";
 				return uri.Trim();
 			}
 		}
@@ -75,7 +75,6 @@ namespace MELBEREN.Excel.Tool
 			{
 				//当前操作系统的主目录  
 				System.IO.DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-				dir.Root.FullName.ToString();
 				string targetDir = System.IO.Path.Combine(dir.Root.FullName, @"ProgramFiles\KI.Excel.AddIn\");
 				return targetDir;
 			}
@@ -127,33 +126,29 @@ namespace MELBEREN.Excel.Tool
 		}
 		public static bool CheckProcessRunning(string name = "Excel")
 		{
-			var list = Process.GetProcessesByName(name);
-			bool yes = false; ;
-			if (list.Length > 0)
-				yes = true;
-			return yes;
+			return Process.GetProcessesByName(name).Length > 0;
 		}
 		internal static List<ExcelVersion> GetExcelVersions()
 		{
 
 			List<ExcelVersion> list = new List<ExcelVersion>();
 			ExcelVersion ex = new ExcelVersion();
-			RegistryKey hkml = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Excel.exe");
-			if (hkml == null)
+			RegistryKey hklm = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Excel.exe");
+			if (hklm == null)
 				return list;
-			string path = hkml.GetValue("Path").ToString();
-			hkml.Close();
-			string pat2 = path.Substring(0, path.Length - 1);
-			string pat3 = pat2.Substring(pat2.LastIndexOf("\\") + 1);
-			if (!string.IsNullOrEmpty(pat3))
+			string path = hklm.GetValue("Path").ToString();
+			hklm.Close();
+			string folder = path.Substring(0, path.Length - 1);
+			string officeFolder = folder.Substring(folder.LastIndexOf("\\") + 1);
+			if (!string.IsNullOrEmpty(officeFolder))
 			{
-				pat3 = pat3.Trim();
+				officeFolder = officeFolder.Trim();
 			}
-			if (!string.IsNullOrEmpty(pat3))
+			if (!string.IsNullOrEmpty(officeFolder))
 			{
-				pat3 = pat3.ToLower();
+				officeFolder = officeFolder.ToLower();
 			}
-			switch (pat3)
+			switch (officeFolder)
 			{
 				case "office16":
 					ex.VersionName = "Office 2016";

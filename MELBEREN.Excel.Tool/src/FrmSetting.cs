@@ -332,15 +332,15 @@ namespace MELBEREN.Excel.Tool
 
         private void CheckExcelApp()
         {
-            RegistryKey rkHkcu = Registry.LocalMachine;
-            RegistryKey rk = rkHkcu.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Excel.exe");
+            RegistryKey rkHklm = Registry.LocalMachine;
+            RegistryKey rk = rkHklm.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Excel.exe");
             if (rk != null)
             {
                 // The Path value ends with a backslash. Dropping the last character and taking the
                 // final segment turns "C:\Program Files\Microsoft Office\Office14\" into
                 // "office14".
-                string nkval = rk.GetValue("Path").ToString();
-                string tempStr = nkval.Substring(0, nkval.Length - 1);
+                string path = rk.GetValue("Path").ToString();
+                string tempStr = path.Substring(0, path.Length - 1);
                 string result = tempStr.Substring(tempStr.LastIndexOf(@"\") + 1);
                 if (!string.IsNullOrEmpty(result)) result = result.Trim();
                 if (!string.IsNullOrEmpty(result)) result = result.ToLower();
@@ -373,12 +373,12 @@ namespace MELBEREN.Excel.Tool
                 Excel = null;
             }
 
-            RegistryKey rkHkcu0 = Registry.CurrentUser;
-            RegistryKey rk0 = rkHkcu0.OpenSubKey(@"Software\Microsoft\Office\Excel\Addins\" + Gloabal.AddIn,
+            RegistryKey rkHkcu = Registry.CurrentUser;
+            RegistryKey rkAddIn = rkHkcu.OpenSubKey(@"Software\Microsoft\Office\Excel\Addins\" + Gloabal.AddIn,
                                                        true);
             // The add-in counts as present only if its key exists under HKCU. Other checks in this
             // form open that key without a null test.
-            HasMyAddIn = (rk0 != null);
+            HasMyAddIn = (rkAddIn != null);
         }
 
         private bool CheckAddinInstallStatus()

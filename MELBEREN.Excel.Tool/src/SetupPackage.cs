@@ -26,12 +26,12 @@ namespace MELBEREN.Excel.Tool
         /// </summary>
         internal static void UnInstallAddin()
         {
-            AddInInfo IsInstalled = Common.GetKIExcelAddinInfo();
-            if (IsInstalled != null)
+            AddInInfo addin = Common.GetKIExcelAddinInfo();
+            if (addin != null)
             {
                 // The manifest path is quoted so that spaces in it survive, and /s keeps the VSTO
                 // installer silent.
-                string UninstallArgument = " /Uninstall " + "\"" + IsInstalled.Manifest + "\"" + " /s";
+                string UninstallArgument = " /Uninstall " + "\"" + addin.Manifest + "\"" + " /s";
                 Common.Invoke(Common.VSTOInstallerPath, UninstallArgument, () => { }, true);
             }
         }
@@ -41,31 +41,31 @@ namespace MELBEREN.Excel.Tool
         /// </summary>
         internal static void InstallAddin(string targetDir)
         {
-            AddInInfo IsInstalled = Common.GetKIExcelAddinInfo();
-            if (IsInstalled!=null)
+            AddInInfo addin = Common.GetKIExcelAddinInfo();
+            if (addin!=null)
             {
-                string UninstallArgument = " /Uninstall " + "\"" + IsInstalled.Manifest + "\"" + " /s";
+                string UninstallArgument = " /Uninstall " + "\"" + addin.Manifest + "\"" + " /s";
                 Common.Invoke(Common.VSTOInstallerPath, UninstallArgument, () => { }, true);
                 // The installer is asked again after uninstalling, because a copy that is still
                 // listed would make the following install fail or run next to it.
-                IsInstalled = Common.GetKIExcelAddinInfo();
-                if (IsInstalled != null)
+                addin = Common.GetKIExcelAddinInfo();
+                if (addin != null)
                 {
                     throw new Exception("无法自动卸载");
                 }
                 // FileOpt.ReName supplies the prefix that goes in front of the manifest file name;
                 // the manifest is only used by way of this returned path.
                 string lastName = FileOpt.ReName();
-                IsInstalled = new AddInInfo();
-                IsInstalled.Manifest = lastName + "MELBEREN.Excel.AddIn.vsto";
+                addin = new AddInInfo();
+                addin.Manifest = lastName + "MELBEREN.Excel.AddIn.vsto";
 
-                string installCmd = " /i " + "\"" + IsInstalled.Manifest + "\"" + " ";
+                string installCmd = " /i " + "\"" + addin.Manifest + "\"" + " ";
                 Common.Invoke(Common.VSTOInstallerPath, installCmd, () => { }, true);
                 // Success is judged only by whether the add-in is listed afterwards, never by the
                 // installer's own result.
-                IsInstalled = Common.GetKIExcelAddinInfo();
+                addin = Common.GetKIExcelAddinInfo();
 
-                if (IsInstalled == null)
+                if (addin == null)
                 {
                     throw new Exception("无法自动安装");
                 }
@@ -85,13 +85,13 @@ namespace MELBEREN.Excel.Tool
             // Path taken when no copy was installed; from here on it repeats the install steps of
             // the branch above.
             var name = FileOpt.ReName();
-            IsInstalled = new AddInInfo();
-            IsInstalled.Manifest = name + "MELBEREN.Excel.AddIn.vsto";
-            string installArgument = " /i " + "\"" + IsInstalled.Manifest + "\"" + " ";
+            addin = new AddInInfo();
+            addin.Manifest = name + "MELBEREN.Excel.AddIn.vsto";
+            string installArgument = " /i " + "\"" + addin.Manifest + "\"" + " ";
             Common.Invoke(Common.VSTOInstallerPath, installArgument, () => { }, true);
-            IsInstalled = Common.GetKIExcelAddinInfo();
+            addin = Common.GetKIExcelAddinInfo();
 
-            if (IsInstalled == null)
+            if (addin == null)
             {
                 throw new Exception("无法自动安装");
             }

@@ -26,10 +26,10 @@ namespace MELBEREN.Excel.Tool
                 {
                     // The working directory is the folder of the Excel executable, e.g.
                     // C:\Office\EXCEL.EXE gives C:\Office.
-                    string kiFile = temp.ExcelPath.Substring(0, temp.ExcelPath.LastIndexOf(@"\"));
+                    string excelDirectory = temp.ExcelPath.Substring(0, temp.ExcelPath.LastIndexOf(@"\"));
                     // This shortcut starts Excel itself but takes its icon from the tool
                     // directory, and it has no arguments.
-                    CreateDesktopLnk("KI系统", kiFile, temp.ExcelPath, Common.InstallTargetToolDirectory, string.Empty);
+                    CreateDesktopLnk("KI系统", excelDirectory, temp.ExcelPath, Common.InstallTargetToolDirectory, string.Empty);
                 }
                 return;
             }
@@ -45,8 +45,7 @@ namespace MELBEREN.Excel.Tool
             }
             WshShell shell = new WshShell();
 
-            object sc = shell.CreateShortcut(lnkPath);
-            IWshShortcut shortcut = sc as IWshShortcut;
+            IWshShortcut shortcut = shell.CreateShortcut(lnkPath) as IWshShortcut;
             shortcut.TargetPath = execPath;
             shortcut.Arguments = para;
             // WindowStyle 1 opens the target in a normal window.
@@ -71,8 +70,7 @@ namespace MELBEREN.Excel.Tool
             }
             WshShell shell = new WshShell();
 
-            object sc = shell.CreateShortcut(lnkPath);
-            IWshShortcut shortcut = sc as IWshShortcut;
+            IWshShortcut shortcut = shell.CreateShortcut(lnkPath) as IWshShortcut;
             shortcut.TargetPath = execPath;
             shortcut.Arguments = para;
             shortcut.WindowStyle = 1;
